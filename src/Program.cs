@@ -1,6 +1,7 @@
 using SimulinkWebVisu.Modules.Editor;
 using SimulinkWebVisu.Modules.ModelAnalyzer;
 using SimulinkWebVisu.ModelElements;
+using SimulinkWebVisu.Modules;
 using System;
 
 namespace SimulinkWebVisu
@@ -37,7 +38,7 @@ namespace SimulinkWebVisu
                     "3 - Depth of Visualization\n"+
                     "-------------------------------------\n"+
                     "Important: Please put all SVGs in the\n"+
-                    "src folder!");
+                    "sources folder!");
             }
 
             if (args.Length == 3)
@@ -61,6 +62,12 @@ namespace SimulinkWebVisu
 
                 // analyze Simulink Model
                 _model = _modelAnalyzer.analyzeModel(ModelPath + ModelName + ".mdl", ModelDepth);
+
+                // The analyzer has printed the error code; nothing is generated from an empty model.
+                if (_modelAnalyzer.StatusOfAnalyze != Errorcode.NoError)
+                {
+                    return;
+                }
 
                 // edit svg source files
                 _svgEditor.editFile_recursiv(ProjectFolder, ModelDepth, ModelName, _model, _model.SystemElement);

@@ -25,6 +25,7 @@ namespace SimulinkWebVisu.Modules.Editor
 
             _pathToTemplate = PathToTemplate;
             _pathToTarget = PathToTarget;
+            HyperlinkToModel = "";
 
             _system = System;
             _mainModel = MainModel;
@@ -73,9 +74,8 @@ namespace SimulinkWebVisu.Modules.Editor
         }
 
         /// <summary>
-        /// Appends one navigation entry per subsystem, depth-first, down to Depth levels; results
-        /// accumulate in the field, so a second editFile call on the same instance repeats earlier
-        /// links.
+        /// Appends one navigation entry per subsystem, depth-first, down to Depth levels; editFile
+        /// clears the field first, so each page gets only its own links.
         /// </summary>
         private Errorcode setModelHyperlinks(int Depth, SystemElement RefSystem)
         {

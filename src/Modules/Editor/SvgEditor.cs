@@ -63,9 +63,8 @@ namespace SimulinkWebVisu.Modules.Editor
 
 
         /// <summary>
-        /// Processes every subsystem down to Depth levels. Whenever the last level is reached, the
-        /// top-level diagram is rewritten again, so it may be written several times with the same
-        /// result.
+        /// Processes every subsystem down to Depth levels. The outermost call, on the model's root
+        /// system, then writes the top-level diagram once with the full depth.
         /// </summary>
         public void editFile_recursiv(string ProjectFolder,int Depth, string ModelName, Model MainModel, SystemElement RefSystem)
         {
@@ -87,20 +86,11 @@ namespace SimulinkWebVisu.Modules.Editor
                     {
                         editFile_recursiv(ProjectFolder, Depth - 1, ModelName, MainModel, Subsystem);
                     }
-                    else
-                    {
-                        editFile(PathToSrc + ModelName + ".svg",
-                                 ProjectFolder + ModelName + "_new.svg",
-                                 MainModel,
-                                 MainModel.SystemElement,
-                                 Depth);
-
-
-                    }
                 }
 
             }
-            else
+
+            if (RefSystem == MainModel.SystemElement)
             {
 
 

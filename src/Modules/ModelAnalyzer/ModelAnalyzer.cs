@@ -150,10 +150,13 @@ namespace SimulinkWebVisu.Modules.ModelAnalyzer
                 _model.SystemElement = new SystemElement(System, ModelDepth, 0);
 
             }
+            else
+            {
+                // Without a "System {" line there is no root system to build.
+                StatusOfAnalyze = Errorcode.NoSystemsInModel;
+            }
 
 
-            // Status stays NoError even when no "System {" line exists, in which case
-            // SystemElement remains null.
             return StatusOfAnalyze;
         }
 
