@@ -196,6 +196,28 @@ namespace SimulinkWebVisu.Tests
                 "}" }, 0, 0);
 
             Assert.Equal(new[] { "in{", "out}" }, system.BlockElements.Select(b => b.Name));
+
+            var outer = new SystemElement(new List<string> {
+                "System {", "  Name \"T\"",
+                "  Block {", "    BlockType SubSystem", "    Name \"C\"", "    SID \"3\"", "    System {", "      Name \"C\"",
+                "      Block {", "        BlockType Gain", "        Name \"g}\"", "        SID \"4\"", "      }",
+                "      Block {", "        BlockType Outport", "        Name \"out\"", "        SID \"5\"", "      }",
+                "    }", "  }",
+                "}" }, 1, 0);
+
+            Assert.Equal(new[] { "g}", "out" }, outer.SubSystemElement.Single().BlockElements.Select(b => b.Name));
+        }
+
+        [Fact]
+        public void JavascriptEditor_ModelNameWithSpace_PointsAtUnderscoredSvg()
+        {
+            Model model = new ModelAnalyzer().analyzeModel(Path.Combine(_folder, "models", "Plant.mdl"), 1);
+            model.ModelName = "My Plant";
+
+            new JavascriptEditor().editFile(Path.Combine(_folder, "js", "svg_call.js"), Path.Combine(_folder, "templates", "svg_manipulate.js"),
+                Path.Combine(_folder, "js", "svg_manipulate.js"), model, model.SystemElement, 1);
+
+            Assert.Contains("\"./My_Plant_2_new.svg\"", Read("js/svg_call.js"));
         }
     }
 }

@@ -91,12 +91,12 @@ namespace SimulinkWebVisu.ModelElements
 
                 if ((Type.Equals(BlockType.Subsystem) && !SID.Equals(0) && !Name.Equals("")) && foundSubsystem) {
 
-                    // Counts one brace per line at most; lines are stored while the depth is above
-                    // zero, so the closing line is excluded.
-                    if (Regex.IsMatch(currentLine, ".*[{].*")) {
+                    // Counts one brace per line at most, ignoring braces inside quoted strings; lines
+                    // are stored while the depth is above zero, so the closing line is excluded.
+                    if (Regex.IsMatch(currentLine, ".*[{].*") && !Regex.IsMatch(currentLine, ".*[\"].*[{].*[\"].*")) {
                         _helpOpen++;
                     }
-                    if (Regex.IsMatch(currentLine, ".*[}].*")) {
+                    if (Regex.IsMatch(currentLine, ".*[}].*") && !Regex.IsMatch(currentLine, ".*[\"].*[}].*[\"].*")) {
                         _helpOpen--;
                     }
 

@@ -29,7 +29,7 @@ namespace SimulinkWebVisu.Modules.Editor
                     // name with spaces replaced by underscores, plus "_onmousedown".
                     _JsStream.WriteLine("function " + Subsystem.SystemName.Replace(' ', '_') + "_onmousedown() {");
                     _JsStream.WriteLine(
-                        $"top.document.getElementById(\"model-svg\").setAttribute(\"data\", \"./{_mainModel.ModelName}_{Subsystem.SID}_new.svg\");");
+                        $"top.document.getElementById(\"model-svg\").setAttribute(\"data\", \"./{_mainModel.ModelName.Replace(' ', '_')}_{Subsystem.SID}_new.svg\");");
                     _JsStream.WriteLine("top.document.getElementById(\"BlockTitle\").innerHTML=\"" +
                                        Subsystem.SystemName + "\";");
                     _JsStream.WriteLine("\n } \n");
@@ -100,9 +100,9 @@ namespace SimulinkWebVisu.Modules.Editor
                 }
             }
             
-            // remove last two chars "," and " "  ||  ", "
+            // remove the trailing "," and " " left by the last variable, if any
             _ForceUpDateVariables = 
-                _ForceUpDateVariables.Substring(0,_ForceUpDateVariables.Length-2)
+                _ForceUpDateVariables.TrimEnd(',', ' ')
                 +");";
             _UpdateCallbackVariables += $"\n{_ForceUpDateVariables}";
             // Drops the ";" to reuse the call text as the function signature, e.g. "function

@@ -31,10 +31,12 @@ namespace SimulinkWebVisu.Modules.ModelAnalyzer
                 (findModelName() == Errorcode.NoError) &&
                 (findSystems(ModelDepth) == Errorcode.NoError))
             {
+                _mdlReader.Close();
                 return _model;
             }
             else
             {
+                _mdlReader?.Close();
                 // Every failing step sets StatusOfAnalyze before returning, so this branch is the
                 // one normally taken on failure; both branches return an empty Model.
                 if (StatusOfAnalyze != Errorcode.NoError)
@@ -79,8 +81,8 @@ namespace SimulinkWebVisu.Modules.ModelAnalyzer
         private Errorcode loadFile(string FilePath)
         {
 
-            // The reader stays open for the lifetime of this analyzer; each step below seeks back
-            // to the start before reading.
+            // The reader stays open until analyzeModel returns; each step below seeks back to the
+            // start before reading.
             _mdlReader = new StreamReader(FilePath);
             _model = new Model();
             StatusOfAnalyze = Errorcode.NoError;
