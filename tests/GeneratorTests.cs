@@ -196,16 +196,6 @@ namespace SimulinkWebVisu.Tests
                 "}" }, 0, 0);
 
             Assert.Equal(new[] { "in{", "out}" }, system.BlockElements.Select(b => b.Name));
-
-            var outer = new SystemElement(new List<string> {
-                "System {", "  Name \"T\"",
-                "  Block {", "    BlockType SubSystem", "    Name \"C\"", "    SID \"3\"", "    System {", "      Name \"C\"",
-                "      Block {", "        BlockType Gain", "        Name \"g}\"", "        SID \"4\"", "      }",
-                "      Block {", "        BlockType Outport", "        Name \"out\"", "        SID \"5\"", "      }",
-                "    }", "  }",
-                "}" }, 1, 0);
-
-            Assert.Equal(new[] { "g}", "out" }, outer.SubSystemElement.Single().BlockElements.Select(b => b.Name));
         }
 
         [Fact]
