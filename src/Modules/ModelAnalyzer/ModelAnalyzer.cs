@@ -98,14 +98,14 @@ namespace SimulinkWebVisu.Modules.ModelAnalyzer
 
             // Expects the model header as three consecutive lines: "Model", a line with the quoted
             // Name, then a "Version" line; only the first match is used.
-            Regex regex_2 = new Regex(@"Model.*[\n].*Name.*[""].*[""].*[\n].*Version.*");
-            Regex regex_3 = new Regex(@"([""])[^""]*\1");
+            Regex modelHeaderRegex = new Regex(@"Model.*[\n].*Name.*[""].*[""].*[\n].*Version.*");
+            Regex quotedStringRegex = new Regex(@"([""])[^""]*\1");
 
-            MatchCollection matches = regex_2.Matches(_mdlReader.ReadToEnd());
+            MatchCollection matches = modelHeaderRegex.Matches(_mdlReader.ReadToEnd());
             string caption;
             if (matches.Count > 0)
             {
-                caption = regex_3.Match(matches[0].Value).Value;
+                caption = quotedStringRegex.Match(matches[0].Value).Value;
                 // Strips the surrounding quotes, e.g. "\"Plant\"" becomes "Plant".
                 _model.ModelName = caption.Substring(1, caption.Length - 2);
                 _mdlReader.BaseStream.Seek(0, SeekOrigin.Begin);
