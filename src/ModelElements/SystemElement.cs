@@ -20,7 +20,7 @@ namespace SimulinkWebVisu.ModelElements
 
         public SystemElement(List<string> _RawSystem, int createSubSystems, int _SID) {
 
-            List<List<string>> unformatedBlockElemtens = new List<List<string>>();
+            List<List<string>> unformattedBlockElements = new List<List<string>>();
             int _helpOpen = 0;
             bool _helpBlock = false;
 
@@ -40,7 +40,7 @@ namespace SimulinkWebVisu.ModelElements
 
                 if (Regex.IsMatch(currentLine, "Block {") && !_helpBlock) {
                     _helpBlock = true;
-                    unformatedBlockElemtens.Add(new List<string>());
+                    unformattedBlockElements.Add(new List<string>());
                 }
 
 
@@ -63,7 +63,7 @@ namespace SimulinkWebVisu.ModelElements
                     // The block's closing line drops the count to zero before this check, so it is
                     // not stored.
                     if (_helpOpen > 0) {
-                        unformatedBlockElemtens[unformatedBlockElemtens.Count - 1].Add(currentLine);
+                        unformattedBlockElements[unformattedBlockElements.Count - 1].Add(currentLine);
                         
                     }
 
@@ -73,7 +73,7 @@ namespace SimulinkWebVisu.ModelElements
                 }
             }
             
-            foreach (var currentBlockElement in unformatedBlockElemtens) {
+            foreach (var currentBlockElement in unformattedBlockElements) {
                 BlockElements.Add(new BlockElement(currentBlockElement));
             }
 
