@@ -71,10 +71,10 @@ namespace SimulinkWebVisu.Modules.Editor
 
         private Errorcode editSvgManipulate(string PathToSvgManipulateTemplate, string PathToSvgManipulateTarget)
         {
-            // Variables #1
+            // Variables
             string _ChangedTemplateSvgManipulateFile = File.ReadAllText(PathToSvgManipulateTemplate);
             string _UpdateCallbackVariables = "";
-            string _ForceUpDateVariables = "ForceUpdate(";
+            string _ForceUpdateVariables = "ForceUpdate(";
             string _ForceUpdateFunction = "\nfunction ";
             string _ElementCode = "";
             int _Index = 0;
@@ -93,7 +93,7 @@ namespace SimulinkWebVisu.Modules.Editor
 
                     _ElementCode += "\n" + $"var {uniqueName}Element = svgDoc.getElementById(\"{uniqueName}_val\");\n" +
                                     uniqueName + "Element.textContent = Math.round (_" + uniqueName + " * 100) / 100;";
-                    _ForceUpDateVariables += $"_{uniqueName}, ";
+                    _ForceUpdateVariables += $"_{uniqueName}, ";
                     _UpdateCallbackVariables += $"\n" +
                                                 $" var _{uniqueName} = htmlEncode(results[{_Index++}]);";
 
@@ -101,14 +101,14 @@ namespace SimulinkWebVisu.Modules.Editor
             }
             
             // remove the trailing "," and " " left by the last variable, if any
-            _ForceUpDateVariables = 
-                _ForceUpDateVariables.TrimEnd(',', ' ')
+            _ForceUpdateVariables = 
+                _ForceUpdateVariables.TrimEnd(',', ' ')
                 +");";
-            _UpdateCallbackVariables += $"\n{_ForceUpDateVariables}";
+            _UpdateCallbackVariables += $"\n{_ForceUpdateVariables}";
             // Drops the ";" to reuse the call text as the function signature, e.g. "function
             // ForceUpdate(_a, _b){".
             _ForceUpdateFunction +=
-                _ForceUpDateVariables.Substring(0, _ForceUpDateVariables.Length - 1) +
+                _ForceUpdateVariables.Substring(0, _ForceUpdateVariables.Length - 1) +
                 "{\n" +
                  "var svg = document.getElementById(\"model-svg\");\n" +
                  "if (document.getElementById(\"model-svg\")) {\n" +
